@@ -11,8 +11,6 @@ using Xunit;
 
 public class GameTests
 {
-    private static readonly Func<string, string> Url = key => XMLReader.XMLData["AssetNames"][key];
-
     // A clean start of the player with the shipped data, in memory, up to its first screen.
     private static void Start(string uiCulture = "en-US", string storedLanguage = null, string bundleFolder = null)
     {
@@ -35,6 +33,8 @@ public class GameTests
     private static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     private static string Shown(string name) => Get<Image>(name).enabled ? Get<Image>(name).sprite?.name : null;
+
+    private static string Setting(string key) => XMLReader.XMLData["AssetNames"][key];
 
     private static bool Opened(string url) => Engine.Printed.Contains("open " + url);
 
@@ -65,7 +65,7 @@ public class GameTests
             Assert.Equal(asks, Engine.Printed.Count(l => l.Contains(" after ")));
             Player.Do("wait 1");
         }
-        Assert.Equal(int.Parse(XMLReader.XMLData["AssetNames"]["QuizSize"]), questions);
+        Assert.Equal(int.Parse(Setting("QuizSize")), questions);
         Assert.NotNull(GameObject.Find("Congrats"));
     }
 
@@ -98,7 +98,7 @@ public class GameTests
         Player.Do("wait 8");
         Assert.False(Get<Image>("TapirCloud").enabled);
         Player.Do("click Tapir");
-        Assert.True(Opened(Url("MainMenuURL")));
+        Assert.True(Opened(Setting("MainMenuURL")));
     }
 
     [Fact]
@@ -114,7 +114,7 @@ public class GameTests
         Player.Do("click Info");
         Assert.Equal(XMLReader.XMLData["Polish"]["AndroidRateAppText"], Get<Text>("RateAppText").text);
         Player.Do("click RateApp");
-        Assert.True(Opened(Url("AndroidRateAppUrl")));
+        Assert.True(Opened(Setting("AndroidRateAppUrl")));
         Player.Do("click Info");
         Assert.Null(GameObject.Find("RateAppText"));
         Player.Do("click Back");
@@ -126,7 +126,7 @@ public class GameTests
     {
         StartMenu();
         Player.Do("click Gallery0");
-        string[] pictures = XMLReader.XMLData["AssetNames"]["0"].Split(',');
+        string[] pictures = Setting("0").Split(',');
         string first = Shown("Picture");
         Assert.Equal(XMLReader.XMLDataTranslation["English"]["0"][first].ToUpper(), Get<Text>("Label").text);
         Assert.Contains("play " + first, Engine.Printed);
@@ -141,7 +141,7 @@ public class GameTests
             Assert.Equal(pictures.OrderBy(p => p), seen.OrderBy(p => p));
             Assert.Equal(first, seen.Last());
         }
-        Assert.Single(Engine.Printed, "ad " + Url("AndroidadUnitId"));
+        Assert.Single(Engine.Printed, "ad " + Setting("AndroidadUnitId"));
     }
 
     [Fact]
@@ -178,7 +178,7 @@ public class GameTests
         Player.Do("click Share");
         string feed = Engine.Printed.Last();
         Assert.StartsWith("open https://www.facebook.com/dialog/feed?", feed);
-        Assert.Contains("&link=" + Url("FacebookUrl") + "&name=Picture%20Gallery&description=I%20got%20stars", feed);
+        Assert.Contains("&link=" + Setting("FacebookUrl") + "&name=Picture%20Gallery&description=I%20got%20stars", feed);
     }
 
     [Fact]
