@@ -69,11 +69,12 @@ public static class Player
 
     private static void Click(string name)
     {
-        GameObject target = Engine.Objects.OrderBy(o => !o.activeInHierarchy).FirstOrDefault(o => o.name == name && o.GetComponent<Button>() != null);
-        if (target == null)
+        Button button = Engine.Objects.Where(o => o.name == name).OrderBy(o => !o.activeInHierarchy)
+            .Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null);
+        if (button == null)
             Console.WriteLine("no button named " + name);
-        else if (target.activeInHierarchy && target.GetComponent<Button>().interactable)
-            target.GetComponent<Button>().onClick();
+        else if (button.gameObject.activeInHierarchy && button.interactable)
+            button.onClick();
         Engine.Frame();
     }
 
