@@ -75,6 +75,12 @@ public class GalleryHandling : MonoBehaviour {
 		_interstitial.LoadAd (request);
 	}
 
+	void OnDestroy () {
+		if (_interstitial != null) {
+			_interstitial.Destroy ();
+		}
+	}
+
 	void Start () {
 		_assetBundleName = LoadAssetsBundle._assetBundleName;
 		_currentLanguage = PlayerPrefs.GetString ("language");
@@ -84,9 +90,8 @@ public class GalleryHandling : MonoBehaviour {
 		_assetNames = XMLReader.XMLData["AssetNames"][_currentGallery].Split(',').ToList <string>();
 		_languageSpecificItemNamesDict = XMLReader.XMLDataTranslation[_currentLanguage][_currentGallery];
 		_galleryLength = _assetNames.Count;
-		// The integer Random.Range excludes its upper bound. With 5 images the start index is 0 to
-		// 3, and with one image it is 0.
-		_currentImage = UnityEngine.Random.Range (0, _galleryLength - 1);
+		// The integer Random.Range excludes its upper bound, so any image can be the first one.
+		_currentImage = UnityEngine.Random.Range (0, _galleryLength);
 		_img = GetComponent <Image>();
 		// Two sources are used so the spoken name and the gallery sound can each be scheduled
 		// independently.

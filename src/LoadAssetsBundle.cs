@@ -61,6 +61,14 @@ public class LoadAssetsBundle : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        if (www != null)
+        {
+            www.Dispose();
+        }
+    }
+
     public static string GetBundlePathFor(string relativePath)
     {
         string basePath = Application.streamingAssetsPath;

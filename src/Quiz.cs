@@ -32,6 +32,7 @@ public class Quiz : MonoBehaviour {
     AudioSource _audioSource0, _audioSource1, _audioSource2;
     int _numberOfWrongAnswears;
     int _levelStars;
+    bool _isAnswered;
     private bool _isFreeVersion = System.Convert.ToBoolean(XMLReader.XMLData["AssetNames"]["IsFreeVersion"]);
     private bool _isAddShown;
     private GoogleMobileAds.Api.InterstitialAd _interstitial;
@@ -83,11 +84,19 @@ public class Quiz : MonoBehaviour {
         this._interstitial.LoadAd(request);
     }
 
+    void OnDestroy()
+    {
+        if (_interstitial != null)
+        {
+            _interstitial.Destroy();
+        }
+    }
+
     void Start()
     {
         // Picks QUIZ_SIZE distinct pictures for the session. Take returns fewer if the gallery has
         // fewer assets.
-        listOfQuizQuetions = _assetNames.OrderBy(a => Random.Range(0, _assetNames.Count - 1)).Take(QUIZ_SIZE).ToList();
+        listOfQuizQuetions = _assetNames.OrderBy(a => Random.Range(0, _assetNames.Count)).Take(QUIZ_SIZE).ToList();
         _audioSource0 = gameObject.AddComponent<AudioSource>();
         _audioSource1 = gameObject.AddComponent<AudioSource>();
         _audioSource2 = gameObject.AddComponent<AudioSource>();
@@ -105,6 +114,7 @@ public class Quiz : MonoBehaviour {
         // Stops the 12-second prompt loop of the previous question before the next question starts
         // its own.
         CancelInvoke();
+        _isAnswered = false;
         // Ids 0..3 assume four buttons and four wrong-answer icons in the same order.
         List<int> _listOfAllQuizButtonsIds = new List<int>() { 0, 1, 2, 3 };
         List<string> _tmpAssetNamesList = new List<string>(_assetNames);
@@ -190,8 +200,14 @@ public class Quiz : MonoBehaviour {
 
     public void AnswearClick(int answearId)
     {
+        // Taps while waiting for the next question are ignored.
+        if (_isAnswered)
+        {
+            return;
+        }
         if (answearId == _correctImageId)
         {
+            _isAnswered = true;
             sayCongratulations();
             StartCoroutine(TransitionToNextQuestion());
         }

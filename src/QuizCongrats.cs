@@ -35,8 +35,9 @@ public class QuizCongrats : MonoBehaviour {
 
     private string ReplaceSpace(string val)
     {
-        // Spaces become %20 so that multi-word text stays within the URL query.
-        return val.Replace(" ", "%20");
+        // Spaces become %20, and &, = and other reserved characters are escaped too, so the text
+        // stays one value of the URL query.
+        return System.Uri.EscapeDataString(val);
     }
 
 }

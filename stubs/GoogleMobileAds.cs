@@ -24,5 +24,7 @@ namespace GoogleMobileAds.Api
         public bool IsLoaded() => _loaded;
 
         public void Show() => Engine.Print("ad " + _unitId);
+
+        public void Destroy() => _loaded = false;
     }
 }

@@ -54,6 +54,8 @@ namespace UnityEngine
             if (_pendingScene is int index)
             {
                 _pendingScene = null;
+                foreach (MonoBehaviour behaviour in Behaviours())
+                    Call(behaviour, "OnDestroy");
                 Objects.Clear();
                 _routines.Clear();
                 _started.Clear();
@@ -339,6 +341,8 @@ namespace UnityEngine
             AssetBundle bundle = AssetBundle.LoadFromFile(url);
             return new WWW { assetBundle = bundle, error = bundle == null ? "cannot load " + url : null };
         }
+
+        public void Dispose() => assetBundle = null;
     }
 
     public static class Caching

@@ -63,6 +63,9 @@ public class GameTests
             }
             Player.Do("click " + right);
             Assert.Equal(asks, Engine.Printed.Count(l => l.Contains(" after ")));
+            // Taps while waiting for the next question count for nothing.
+            Player.Do("click " + right);
+            Player.Do("click " + answers.First(a => a != right));
             Player.Do("wait 1");
         }
         Assert.Equal(int.Parse(Setting("QuizSize")), questions);
