@@ -28,8 +28,8 @@ public class XMLReader {
         foreach (XmlNode _infGroup in _infGroupList)
         {
             XmlNodeList _infList = _infGroup.ChildNodes;
-            Dictionary<string, string> _dataM1 = new Dictionary<string, string>();
-            Dictionary<string, Dictionary<string, string>> _dataM2 = new Dictionary<string, Dictionary<string, string>>();
+            Dictionary<string, string> _groupData = new Dictionary<string, string>();
+            Dictionary<string, Dictionary<string, string>> _groupTranslations = new Dictionary<string, Dictionary<string, string>>();
             foreach (XmlNode _inf in _infList)
             {
                 // A child with gallery_id becomes a nested dictionary of name attribute to text,
@@ -44,21 +44,21 @@ public class XMLReader {
                         // ArgumentException.
                         _galleryContentData.Add(_galleryContentInf.Attributes["name"].Value, _galleryContentInf.InnerText);
                     }
-                    _dataM2.Add(_inf.Attributes["gallery_id"].Value, _galleryContentData);
+                    _groupTranslations.Add(_inf.Attributes["gallery_id"].Value, _galleryContentData);
                 }
                 else if (_inf.Attributes["gallery_id_c"] != null)
                 {
-                    _dataM1.Add(_inf.Attributes["gallery_id_c"].Value, _inf.InnerText);
+                    _groupData.Add(_inf.Attributes["gallery_id_c"].Value, _inf.InnerText);
                 }
                 else
                 {
-                    _dataM1.Add(_inf.Name, _inf.InnerText);
+                    _groupData.Add(_inf.Name, _inf.InnerText);
                 }
             }
             // Every group needs a LanguageName child. Add throws if that language is already
             // present, including when a second reader loads the same document.
-            XMLData.Add(_dataM1["LanguageName"], _dataM1);
-            XMLDataTranslation.Add(_dataM1["LanguageName"], _dataM2);
+            XMLData.Add(_groupData["LanguageName"], _groupData);
+            XMLDataTranslation.Add(_groupData["LanguageName"], _groupTranslations);
         }
     }
 }
